@@ -174,9 +174,7 @@ public class MENU_Control : MonoBehaviour
 		dropdowncontinue.options.Clear();
 		for(int x = 0; x < nrofsaves; x++)
 		{
-			// Only folders holding a "safetoload" marker are listed. The index passed back to
-			// setcontinue still counts into the unfiltered folders array, so skipped folders shift
-			// the mapping.
+			// Only folders holding a "safetoload" marker are listed.
 			if(File.Exists(Application.dataPath + "/Saves/" + folders[x] + "/safetoload"))
 			{
 				dropdowncontinue.options.Add(new Dropdown.OptionData(){text = folders[x]});
@@ -338,8 +336,8 @@ public class MENU_Control : MonoBehaviour
 		if(showcontinue)
 		{
 			dropdowncontinue.value = 0;
-			if(folders.Length > 0)
-			savefile = folders[0];
+			if(dropdowncontinue.options.Count > 0)
+			savefile = dropdowncontinue.options[0].text;
 		}
 		newgame = false;
 		netscript.newgame = newgame;
@@ -419,9 +417,6 @@ public class MENU_Control : MonoBehaviour
 		{
 			getrightsavename("My Game");
 		}
-		// dir is built before filtering and truncation, so the existence check below tests the
-		// name as it was typed.
-		string dir = string.Format("{0}{1}{2}", Application.dataPath, "/Saves/", savefile);
 		foreach(char a in savefile)
 		{
 			// Nested ifs act as one AND: a character is removed only when it is not a lowercase
@@ -442,6 +437,7 @@ public class MENU_Control : MonoBehaviour
 			savefile = savefile.Substring(0,16);
 			inputsavefile.text = savefile;
 		}
+		string dir = string.Format("{0}{1}{2}", Application.dataPath, "/Saves/", savefile);
 		// On a name clash, strip a trailing "(n)" and find the next free number. For example,
 		// "Base(2)" splits into ["Base","2",""], newval 2, and cutting 2 + 1 characters leaves
 		// "Base".
@@ -462,8 +458,7 @@ public class MENU_Control : MonoBehaviour
 	}
 	public void setcontinue(int index)
 	{
-		// index counts into the unfiltered folders array, not the filtered dropdown entries.
-		savefile = folders[index];
+		savefile = dropdowncontinue.options[index].text;
 		netscript.savefile = savefile;
 	}
 	public void setip(string ip)

@@ -38,7 +38,7 @@ public class NETWORK_Control : MonoBehaviour {
 	#endregion
 	#region Server variables
 		public int maxconnections = 100; //Maximum connections(server)
-		public int port = 274001; //The port the server is listening on
+		public int port = 27401; //The port the server is listening on
 		public int nrplayers = 1; //Total nr of players
 
 		//Server in general----------
@@ -46,6 +46,7 @@ public class NETWORK_Control : MonoBehaviour {
 		public Dictionary<int, client> allplayers = new Dictionary<int, client>(); //Create dictionary for connection ids and playernames
 		public Dictionary<int, client> clients = new Dictionary<int, client>();
 		public int totalnrofplayers = 1;
+		public List<string> banned = new List<string>(); //Names refused by /ban
 		public bool newgame = true;
 		public bool ishost = true;
 	#endregion
@@ -488,24 +489,50 @@ public class NETWORK_Control : MonoBehaviour {
 			buffer=message.Split('|'); 	//in respect on incoming
 				
 			if(buffer[0]=="SETNAME"){ //Set name for each client
+				if(banned.Contains(buffer[2])){ //A banned name is refused
+					NetworkTransport.Disconnect(hostId, conneid, out error);
+					return;
+				}
 				clients[conneid].playerName=buffer[2];
 				clients[conneid].body.transform.position = new Vector3(float.Parse(buffer[3]),float.Parse(buffer[4]),float.Parse(buffer[5]));
 				send ("WELCOME|","reli",conneid); //Sets the connection id as an identifier for the client side - the one the server gives
 				decodemessageclient(message);
 				foreach(KeyValuePair<int,client> entry2 in clients) {
-					if(entry2.Value.connectionId!=conneid){
-						send ("HASCONN|"+(conneid)+"|"+buffer[2],"reli",entry2.Value.connectionId); //Ask the other clients to add the new client for movement updating
+					if(entry2.Key!=conneid){
+						send ("HASCONN|"+(conneid)+"|"+buffer[2],"reli",entry2.Key); //Ask the other clients to add the new client for movement updating
 					}
 				}
 				//Send player list
 				string playersmessage="GETPLAY|"+nrplayers+"|0|"+playername+"   (Host)|"+plctrl.gameObject.transform.position.x.ToString("0.00")+"|"+plctrl.gameObject.transform.position.y.ToString("0.00")+"|"+plctrl.gameObject.transform.position.z.ToString("0.00");
 				foreach(KeyValuePair<int,client> entry2 in clients) {
-					playersmessage=playersmessage+"|"+entry2.Value.connectionId+"|"+entry2.Value.playerName+"|"+entry2.Value.body.transform.position.x.ToString("0.00")+"|"+entry2.Value.body.transform.position.y.ToString("0.00")+"|"+entry2.Value.body.transform.position.z.ToString("0.00");
+					playersmessage=playersmessage+"|"+entry2.Key+"|"+entry2.Value.playerName+"|"+entry2.Value.body.transform.position.x.ToString("0.00")+"|"+entry2.Value.body.transform.position.y.ToString("0.00")+"|"+entry2.Value.body.transform.position.z.ToString("0.00");
 				}
 				send (playersmessage,"reli",conneid);
 			}
 			if(buffer[0]=="SHPCHAT"){
 				plctrl.notificationupdate("Ship: "+buffer[1]);
+			}
+			if(buffer[0]=="PUBPCHA"){ //Public chat from a client: show it and pass it on to the others
+				plctrl.notificationupdate(buffer[1]+": "+buffer[2]);
+				foreach(KeyValuePair<int,client> entry in clients){
+					if(entry.Key!=conneid){
+						send(message,"reli",entry.Key);
+					}
+				}
+			}
+			if(buffer[0]=="PRIPCHA"){ //PRIPCHA|from|text|to: private chat, passed to the player named last (0 is the host itself)
+				if(buffer[3]==playername){
+					decodemessageclient(message);
+				}
+				else if(findclient(buffer[3])>0){
+					send(message,"reli",findclient(buffer[3]));
+				}
+				else if(conneid==0){
+					plctrl.notificationupdate("No player named "+buffer[3]+".");
+				}
+				else{
+					send("SRVCHAT|No player named "+buffer[3]+".","reli",conneid);
+				}
 			}
 			if(buffer[0]=="PINGOUT"){
 				plctrl.notificationupdate((Time.time-ping).ToString("0.000"));
@@ -525,6 +552,25 @@ public class NETWORK_Control : MonoBehaviour {
 				clients[conid].body.transform.rotation = Quaternion.Euler(rx,ry,rz);
 				send(message,"unreli","all"); //Head does not need to be sent separately, can be deduced
 			}
+		}
+		public int findclient(string name){ //Connection id of the client with that name, -1 if none
+			foreach(KeyValuePair<int,client> entry in clients){
+				if(entry.Value.playerName==name){
+					return entry.Key;
+				}
+			}
+			return -1;
+		}
+		public bool kick(string name, bool ban){ //Disconnect a client by name; a banned name is refused while the host runs
+			if(ban==true){
+				banned.Add(name);
+			}
+			int conid=findclient(name);
+			if(conid<0){
+				return false;
+			}
+			NetworkTransport.Disconnect(hostId, conid, out error);
+			return true;
 		}
 		public void deleteplayer(int conid){ //Delete the player when he disconnects
 			nrplayers--;

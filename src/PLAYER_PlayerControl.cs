@@ -300,6 +300,10 @@ public class PLAYER_PlayerControl : MonoBehaviour
     public float playersleep = 0;
     public float playertoilet = 0;
     /// <summary>
+    /// Set by /godmode: the status bars take nothing while it is on.
+    /// </summary>
+    public bool godmode = false;
+    /// <summary>
     /// 1 while seated at the pilot console. While set, walking and interaction are skipped in
     /// Update.
     /// </summary>
@@ -2228,6 +2232,8 @@ public class PLAYER_PlayerControl : MonoBehaviour
             else
                 netscript.StopClient();
         }
+        if (godmode == true)
+            return;
 
         if (playerfood > 0)
             playerfood = playerfood - Time.deltaTime / 1.38f;
@@ -2290,51 +2296,115 @@ public class PLAYER_PlayerControl : MonoBehaviour
     }
     /// <summary>
     /// Text without a leading '/' goes out as a public chat message PUBPCHA|name|text and is also
-    /// shown locally.
+    /// shown locally. Commands take their arguments after spaces.
     /// </summary>
     public void decodetext()
     {
+        string[] words = textingstring.Split(' ');
+        string target = string.Empty;
+        if (words.Length > 1)
+            target = words[1];
         if (textingstring.StartsWith("/") == false)
         {
-            netscript.send("PUBPCHA|" + netscript.playername + "|" + textingstring, "reli", string.Empty);
+            // The host sends to every client, a client to the host, which passes it on.
+            if (isserver)
+                netscript.send("PUBPCHA|" + netscript.playername + "|" + textingstring, "reli", string.Empty);
+            else
+                netscript.send("PUBPCHA|" + netscript.playername + "|" + textingstring, "reli");
             notificationupdate(netscript.playername + ": " + textingstring);
         }
         else if (textingstring.StartsWith("/spawnship"))
         {
-
+            // A ship from the design Ships/NAME, 20 units ahead.
+            string file = Application.dataPath + "/Ships/" + target;
+            if (target == string.Empty || System.IO.File.Exists(file) == false)
+                notificationupdate("No ship design " + target + " in Ships/.");
+            else
+            {
+                string shipname = "SHIP-" + target;
+                for (int nr = 1; GameObject.Find(shipname) != null; nr++)
+                    shipname = "SHIP-" + target + "(" + nr + ")";
+                gamectrl.spawnship(shipname, file, transform.position + maincamera.transform.forward * 20, Quaternion.identity);
+                notificationupdate("Spawned " + shipname);
+            }
         }
         else if (textingstring.StartsWith("/pm"))
         {
-
+            // PRIPCHA|from|text|to goes through the host, which passes it to the player named last.
+            if (words.Length < 3)
+                notificationupdate("Use: /pm NAME TEXT");
+            else
+            {
+                string pm = "PRIPCHA|" + netscript.playername + "|" + string.Join(" ", words, 2, words.Length - 2) + "|" + target;
+                notificationupdate("(Private to " + target + ")" + string.Join(" ", words, 2, words.Length - 2));
+                if (isserver)
+                    netscript.decodemessageserver(pm, 0);
+                else
+                    netscript.send(pm, "reli");
+            }
         }
         else if (textingstring.StartsWith("/maxstats"))
         {
-
+            playerhealth = 100;
+            playerfood = 2600;
+            playerwater = 10;
+            playersleep = 0;
+            playertoilet = 0;
         }
         else if (textingstring.StartsWith("/destroyships"))
         {
-
+            // The player leaves any seat, box or ship first, so it is not removed with it.
+            keycontrol("invof");
+            keycontrol("buildof");
+            if (isdriveing == 1)
+                startdriveing("exit");
+            transform.parent = listplayers.transform;
+            foreach (SHIP_ShipCreate s in FindObjectsOfType<SHIP_ShipCreate>())
+                Destroy(s.gameObject);
+            notificationupdate("Ships destroyed.");
         }
         else if (textingstring.StartsWith("/kick"))
         {
-
+            if (isserver == false)
+                notificationupdate("Only the host can kick.");
+            else if (netscript.kick(target, false) == false)
+                notificationupdate("No player named " + target + ".");
         }
         else if (textingstring.StartsWith("/giveitem"))
         {
-
+            // Backpack first, then belt, matching stacks first, as dragend returns a dragged stack.
+            int item;
+            int count;
+            if (words.Length < 3 || int.TryParse(words[1], out item) == false || int.TryParse(words[2], out count) == false ||
+            item < 1 || item > 16 || count < 1)
+                notificationupdate("Use: /giveitem ID(1-16) COUNT");
+            else
+            {
+                if (isdragging == true)
+                    dragend();
+                dragitem = item;
+                dragitemsize = count;
+                dragend();
+            }
         }
         else if (textingstring.StartsWith("/kill"))
         {
-
+            playerhealth = 0;
         }
         else if (textingstring.StartsWith("/godmode"))
         {
-
+            godmode = !godmode;
+            notificationupdate("Godmode: " + godmode.ToString());
         }
         else if (textingstring.StartsWith("/ban"))
         {
-
+            if (isserver == false)
+                notificationupdate("Only the host can ban.");
+            else if (netscript.kick(target, true) == false)
+                notificationupdate("No player named " + target + " online; the name is banned.");
         }
+        else
+            notificationupdate("Unknown command " + words[0]);
     }
     /// <summary>
     /// Appends a notification. At index 98 the last five entries move to 1 through 5 and writing

@@ -7,7 +7,7 @@ public class WORLD_WindowPosition : MonoBehaviour
 
     public static void SetPosition(int x, int y)
     {
-
+        Screen.MoveMainWindowTo(Screen.mainWindowDisplayInfo, new Vector2Int(x, y));
     }
 
     void Awake()
