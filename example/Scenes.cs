@@ -61,8 +61,9 @@ public static class Scenes
         Fill(Make("MENU", null, typeof(MENU_Control)).GetComponent<MENU_Control>());
     }
 
-    // One ship at the origin whose floor is under the new-game spawn, with a pilot console ahead of it,
-    // an auto door to the left, a cargo box to the right and the main power console behind.
+    // One ship at the origin whose floor is under the new-game spawn, with a pilot console ahead of it
+    // facing a window, auto doors to the left, cargo boxes to the right and the main power console
+    // behind.
     public static void MyGame()
     {
         Make("LIST-Players", null);
@@ -77,22 +78,26 @@ public static class Scenes
         blocks[10].AddComponent<CARGO_Control>();
         GameObject shipprefab = Make("SHIP-prefab", prefabs.transform, typeof(SHIP_ShipCreate));
         shipprefab.GetComponent<SHIP_ShipCreate>().blocks = blocks;
-        Make("GAME-Control_SaveLoad", null, typeof(GAME_Control)).GetComponent<GAME_Control>().shipprefab = shipprefab;
 
         SHIP_ShipCreate ship = Make("SHIP-" + UnityEngine.Object.FindObjectOfType<NETWORK_Control>().shipname, null, typeof(SHIP_ShipCreate)).GetComponent<SHIP_ShipCreate>();
         ship.blocks = blocks;
         for (int x = -1; x <= 1; x++)
-            for (int z = 2; z <= 7; z++)
+            for (int z = 2; z <= 8; z++)
                 ship.buildcube(33, 100, "closed", x, 0, z, 0, 0, 0);
         ship.buildcube(14, 100, "closed", 0, 1, 6, 0, 180, 0);
-        ship.buildcube(3, 100, "closed", -1, 1, 5, 0, 0, 0);
-        ship.buildcube(10, 100, "closed", 1, 1, 5, 0, 0, 0);
+        for (int z = 4; z <= 5; z++)
+        {
+            ship.buildcube(3, 100, "closed", -1, 1, z, 0, 0, 0);
+            ship.buildcube(10, 100, "closed", 1, 1, z, 0, 0, 0);
+        }
         ship.buildcube(21, 100, "closed", 0, 1, 3, 0, 0, 0);
+        ship.buildcube(60, 100, "closed", 0, 1, 8, 0, 0, 0);
 
         GameObject player = Make("PLAYER-1", null, typeof(PLAYER_PlayerControl), typeof(Rigidbody), typeof(BoxCollider));
         player.transform.position = new Vector3(0, 1.38f, 4.6f);
         PLAYER_PlayerControl pl = player.GetComponent<PLAYER_PlayerControl>();
         pl.maincamera = Make("Camera", player.transform, typeof(Camera));
+        pl.maincamera.transform.localPosition = new Vector3(0, -0.2f, 0);
         pl.placehere = Make("placehere", pl.maincamera.transform);
         pl.placehere.transform.localPosition = new Vector3(0, 0, 2);
         pl.flashligh = Make("flashlight", pl.maincamera.transform, typeof(Light));
@@ -106,6 +111,9 @@ public static class Scenes
         pl.items = Enumerable.Range(0, 18).Select(i => new Sprite()).ToArray();
         Fill(pl, "listplayers", "selectedcargo", "cargoscript", "ship", "shipctrl", "place", "select", "downselect",
             "lastparent", "playerparent", "rb");
+        player.GetComponent<BoxCollider>().size = new Vector3(0.5f, 1.76f, 0.5f);
+        // Made after the player, so that the key which ends the intro is not also the player's.
+        Make("GAME-Control_SaveLoad", null, typeof(GAME_Control)).GetComponent<GAME_Control>().shipprefab = shipprefab;
         pl.baslots = Slots("baslots", 26, pl.canbackpack, typeof(Image));
         pl.baslotsback = Slots("baslotsback", 26, pl.canbackpack, typeof(Image));
         pl.batexts = Slots("batexts", 26, pl.canbackpack, typeof(Text));
