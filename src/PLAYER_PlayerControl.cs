@@ -2359,8 +2359,14 @@ public class PLAYER_PlayerControl : MonoBehaviour
             if (isdriveing == 1)
                 startdriveing("exit");
             transform.parent = listplayers.transform;
+            interact = -1;
+            select = null;
+            // Hidden at once, so that this frame's boots do not take hold of a ship again.
             foreach (SHIP_ShipCreate s in FindObjectsOfType<SHIP_ShipCreate>())
+            {
+                s.gameObject.SetActive(false);
                 Destroy(s.gameObject);
+            }
             notificationupdate("Ships destroyed.");
         }
         else if (textingstring.StartsWith("/kick"))
