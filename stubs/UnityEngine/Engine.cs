@@ -29,25 +29,22 @@ namespace UnityEngine
 
     public struct Resolution
     {
-        public int width, height, refreshRate;
-    }
-
-    public struct DisplayInfo
-    {
         public int width, height;
     }
 
-    // A virtual display: its modes list 1280x720 at two refresh rates, as displays do.
+    public struct DisplayInfo { }
+
+    // A virtual display: its modes list 1280x720 twice in a row (two refresh rates), as displays do.
     public static class Screen
     {
         public static int width = 1024, height = 768;
         public static bool fullScreen;
         public static Vector2Int mainWindowPosition = new Vector2Int(448, 156);
-        public static DisplayInfo mainWindowDisplayInfo => new DisplayInfo { width = 1920, height = 1080 };
+        public static DisplayInfo mainWindowDisplayInfo => new DisplayInfo();
         static Resolution? asked;
 
-        public static Resolution[] resolutions => new[] { (1024, 768, 60), (1280, 720, 60), (1280, 720, 75), (1600, 900, 60), (1920, 1080, 60) }
-            .Select(m => new Resolution { width = m.Item1, height = m.Item2, refreshRate = m.Item3 }).ToArray();
+        public static Resolution[] resolutions => new[] { (1024, 768), (1280, 720), (1280, 720), (1600, 900), (1920, 1080) }
+            .Select(m => new Resolution { width = m.Item1, height = m.Item2 }).ToArray();
 
         // As in Unity, the switch happens when the frame ends.
         public static void SetResolution(int w, int h, bool full)
@@ -91,7 +88,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None, A, B, C, D, E, F, G, H, L, O, P, Q, R, S, T, W, Space, Return, Escape, Tab,
+        A, B, C, D, E, F, G, H, L, O, P, Q, R, S, T, W, Space, Return, Escape, Tab,
         LeftShift, LeftControl, LeftAlt, UpArrow, DownArrow, Mouse0, Mouse1, Mouse2
     }
 

@@ -75,7 +75,8 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public Vector3 velocity, angularVelocity;
+        public Vector3 velocity;
+        Vector3 angularVelocity;
         public float drag, angularDrag = 0.05f;
         public RigidbodyConstraints constraints;
         public bool isKinematic, detectCollisions = true;
