@@ -166,7 +166,7 @@ public class NetworkTests : Play
             Vector3 seen = body.transform.position;
             Type("down W", "frames 30", "up W");
             Assert.True(Until(() => body.transform.position.z > seen.z + 0.2f, 30));
-            Run("down W", "frames 20", "up W");
+            Run("down W", "frames 40", "up W");
             Type("frames 60", "objects BODY");
             Assert.True(Until(() => shown("BODY(Clone) (0.00, 1.38, 5.2"), 30));
 
