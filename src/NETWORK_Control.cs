@@ -521,11 +521,12 @@ public class NETWORK_Control : MonoBehaviour {
 				}
 			}
 			if(buffer[0]=="PRIPCHA"){ //PRIPCHA|from|text|to: private chat, passed to the player named last (0 is the host itself)
+				int to=findclient(buffer[3]);
 				if(buffer[3]==playername){
 					decodemessageclient(message);
 				}
-				else if(findclient(buffer[3])>0){
-					send(message,"reli",findclient(buffer[3]));
+				else if(to>0){
+					send(message,"reli",to);
 				}
 				else if(conneid==0){
 					plctrl.notificationupdate("No player named "+buffer[3]+".");

@@ -2335,8 +2335,9 @@ public class PLAYER_PlayerControl : MonoBehaviour
                 notificationupdate("Use: /pm NAME TEXT");
             else
             {
-                string pm = "PRIPCHA|" + netscript.playername + "|" + string.Join(" ", words, 2, words.Length - 2) + "|" + target;
-                notificationupdate("(Private to " + target + ")" + string.Join(" ", words, 2, words.Length - 2));
+                string text = string.Join(" ", words, 2, words.Length - 2);
+                string pm = "PRIPCHA|" + netscript.playername + "|" + text + "|" + target;
+                notificationupdate("(Private to " + target + ")" + text);
                 if (isserver)
                     netscript.decodemessageserver(pm, 0);
                 else
