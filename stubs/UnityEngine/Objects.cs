@@ -58,11 +58,11 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 
-        public static Object FindObjectOfType(Type type) =>
-            EngineLoop.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).FirstOrDefault(type.IsInstanceOfType);
+        public static Object FindObjectOfType(Type type) => Active().FirstOrDefault(type.IsInstanceOfType);
 
-        public static T[] FindObjectsOfType<T>() where T : Object =>
-            EngineLoop.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().ToArray();
+        public static T[] FindObjectsOfType<T>() where T : Object => Active().OfType<T>().ToArray();
+
+        static IEnumerable<Component> Active() => EngineLoop.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components);
     }
 
     public sealed class GameObject : Object
@@ -141,10 +141,13 @@ namespace UnityEngine
             return c;
         }
 
-        // Awake, Start, Update and OnGUI are private in the scripts, so they are found by name.
+        static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+
+        // Awake, Start, Update and OnGUI are private in the scripts, so they are found by name, once a type.
         internal void Call(string method)
         {
-            MethodInfo m = GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);
+            if (!methods.TryGetValue((GetType(), method), out MethodInfo m))
+                methods[(GetType(), method)] = m = GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);
             if (m == null) return;
             try { m.Invoke(this, null); }
             catch (TargetInvocationException e) { Debug.LogError(GetType().Name + "." + method + ": " + e.InnerException); }
