@@ -494,6 +494,7 @@ public class NETWORK_Control : MonoBehaviour {
 					return;
 				}
 				clients[conneid].playerName=buffer[2];
+				clients[conneid].isonline=true; //Announced to the others from here on
 				clients[conneid].body.transform.position = new Vector3(float.Parse(buffer[3]),float.Parse(buffer[4]),float.Parse(buffer[5]));
 				send ("WELCOME|","reli",conneid); //Sets the connection id as an identifier for the client side - the one the server gives
 				decodemessageclient(message);
@@ -577,7 +578,12 @@ public class NETWORK_Control : MonoBehaviour {
 			nrplayers--;
 			string name=clients[conid].playerName;
 			allplayers[clients[conid].connectionId].isonline=false;
+			bool announced=clients[conid].isonline;
+			Destroy(clients[conid].body);
 			clients.Remove(conid);
+			if(announced==false){
+				return; //Never named (a refused or unfinished join): nobody was told of him
+			}
 			send ("HASDISC|"+conid+"|"+name,"reli","all"); //Tell all other clients to delete him(Other side is to delete Host not player)
 			decodemessageclient("HASDISC|"+conid+"|"+name);
 		}
@@ -625,6 +631,7 @@ public void StopClient(){ //Stop the client
 		}
 		isstarted=false;
 		NetworkTransport.Disconnect(hostIdcl, clientconnectionId, out error);
+		players.Clear(); //Their bodies went with the game scene
 		scenewasloaded=false;
 		NetworkTransport.Shutdown();
 		infoserver=string.Empty;

@@ -2379,7 +2379,9 @@ public class PLAYER_PlayerControl : MonoBehaviour
         }
         else if (textingstring.StartsWith("/giveitem"))
         {
-            // Backpack first, then belt, matching stacks first, as dragend returns a dragged stack.
+            // In stacks of at most maxstacksize, backpack first, then belt, matching stacks first, as
+            // dragend returns a dragged stack. The first stack that finds no room ends it, with
+            // dragend's notice.
             int item;
             int count;
             if (words.Length < 3 || int.TryParse(words[1], out item) == false || int.TryParse(words[2], out count) == false ||
@@ -2389,9 +2391,12 @@ public class PLAYER_PlayerControl : MonoBehaviour
             {
                 if (isdragging == true)
                     dragend();
-                dragitem = item;
-                dragitemsize = count;
-                dragend();
+                for (int noted = notifindex; count > 0 && notifindex == noted; count -= maxstacksize[item])
+                {
+                    dragitem = item;
+                    dragitemsize = System.Math.Min(count, maxstacksize[item]);
+                    dragend();
+                }
             }
         }
         else if (textingstring.StartsWith("/kill"))

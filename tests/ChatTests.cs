@@ -22,12 +22,18 @@ public class ChatTests : Play
     }
 
     [Fact]
-    public void GiveitemFillsMatchingStacksFirstThenFreeSlots()
+    public void GiveitemFillsMatchingStacksFirstThenFreeSlotsInStacksOfTheLimitWhileThereIsRoom()
     {
         PLAYER_PlayerControl p = NewGame();
         Say("/giveitem 3 4");
         Assert.Equal(5, p.inventorysize[1, 1]);
         Assert.Equal(new[] { 3, 1 }, new[] { p.inventory[1, 3], p.inventorysize[1, 3] });
+        Say("/giveitem 11 250");
+        Assert.Equal(new[] { 100, 100, 50 }, Enumerable.Range(1, 25).Where(i => p.inventory[1, i] == 11).Select(i => p.inventorysize[1, i]));
+        Say("/giveitem 7 1000");
+        Assert.All(Enumerable.Range(1, 31), s => Assert.True(s <= 25 ? p.inventory[1, s] > 0 : p.inventory[2, s - 25] > 0));
+        Assert.All(Enumerable.Range(1, 25).Where(i => p.inventory[1, i] == 7), i => Assert.Equal(1, p.inventorysize[1, i]));
+        Assert.Single(p.notifications, n => n == "i deleted the item bc there is no more space for it");
     }
 
     [Fact]

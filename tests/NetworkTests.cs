@@ -112,15 +112,16 @@ public class NetworkTests : Play
         Assert.True(Until(() => ann.Has("PRIPCHA|Default|see you")));
         Assert.False(ben.Has("PRIPCHA|Default"));
 
-        Say("/kick Ben");
-        Assert.True(Until(() => ben.closed && Noted("Server:Player Ben disconneted from the server.") && ann.Has("HASDISC|2|Ben")));
         Say("/ban Ann");
-        Assert.True(Until(() => ann.closed));
+        Assert.True(Until(() => ann.closed && Noted("Server:Player Ann disconneted from the server.") && ben.Has("HASDISC|1|Ann")));
         using Peer again = new Peer();
         Assert.True(Until(() => again.Has("ALLOWJO")));
         again.Send("SETNAME|3|Ann|0|1|5");
-        Assert.True(Until(() => again.closed));
-        Assert.True(Until(() => Net.clients.Count == 0));
+        Assert.True(Until(() => again.closed && Net.clients.Count == 1));
+        Say("/kick Ben");
+        Assert.True(Until(() => ben.closed && Noted("Server:Player Ben disconneted from the server.") && Net.clients.Count == 0));
+        Assert.False(ben.Has("HASDISC|3") || Noted("Temporary")); // the refused join leaves no trace
+        Assert.Empty(GameObject.Find("LIST-Players").transform.Cast<Transform>());
     }
 
     [Fact]
@@ -175,12 +176,17 @@ public class NetworkTests : Play
             Say("hello bob");
             Run("key P");
             Assert.True(Until(() => host.notifications.Any(n => n != null && System.Text.RegularExpressions.Regex.IsMatch(n, @"^\d+\.\d{3}$")), 30));
-            Type("frames 30", "show");
+            Type("frames 60", "show");
             Assert.True(Until(() => shown("Default: hello bob"), 30));
 
             Type("call PLAYER_PlayerControl keycontrol exit", "frames 5", "show");
-            Assert.True(Until(() => Noted("Server:Player Bob disconneted from the server."), 30));
+            Assert.True(Until(() => Noted("Server:Player Bob disconneted from the server.") && body == null, 30));
             Assert.True(Until(() => shown("TSdeaths: 0"), 30));
+
+            lock (output) output.Clear(); // joining again looks like the first join
+            Type("call MENU_Control togglejoin", "call MENU_Control setip", "call MENU_Control startgame join", "frames 60", "show");
+            Assert.True(Until(() => shown("Receievd and spawned:1 players plus me."), 30));
+            Assert.Single(GameObject.Find("LIST-Players").transform.Cast<Transform>());
             Type("quit");
             Assert.True(client.WaitForExit(30000));
         }
