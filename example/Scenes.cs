@@ -72,8 +72,18 @@ public static class Scenes
         GameObject[] blocks = new GameObject[61];
         for (int i = 1; i <= 60; i++)
         {
-            blocks[i] = Make("block" + i, prefabs.transform, typeof(BoxCollider));
+            blocks[i] = Make("block" + i, prefabs.transform, i == 29 ? Type.EmptyTypes : new[] { typeof(BoxCollider) });
             if (new[] { 3, 4, 5, 9, 11, 12, 29, 30 }.Contains(i)) blocks[i].AddComponent<Animation>();
+        }
+        // The fighter is its sub-parts: the door's upper and lower half in the middle band (1, 2), the
+        // wings on both sides (3, 4) and the tail behind the door (5).
+        float[,] parts = { { -0.1f, 0.25f, 0, 0.8f, 0.5f, 0.34f }, { -0.1f, -0.25f, 0, 0.8f, 0.5f, 0.34f },
+            { 0, 0, -0.33f, 1, 1, 0.34f }, { 0, 0, 0.33f, 1, 1, 0.34f }, { 0.4f, 0, 0, 0.2f, 1, 0.34f } };
+        for (int n = 0; n < 5; n++)
+        {
+            GameObject part = Make("SUBCOMP-" + (n + 1), blocks[29].transform, typeof(BoxCollider));
+            part.transform.localPosition = new Vector3(parts[n, 0], parts[n, 1], parts[n, 2]);
+            part.GetComponent<BoxCollider>().size = new Vector3(parts[n, 3], parts[n, 4], parts[n, 5]);
         }
         blocks[10].AddComponent<CARGO_Control>();
         GameObject shipprefab = Make("SHIP-prefab", prefabs.transform, typeof(SHIP_ShipCreate));

@@ -15,6 +15,7 @@ public class SHIP_ShipCreate : MonoBehaviour
     /// </summary>
     public int nextindex = 0;
     public bool driveing = false;
+    public PLAYER_PlayerControl pilot;
     public float speed = 4;
     public float turnspeed = 30;
     public float jumplength = 200;
@@ -125,14 +126,16 @@ public class SHIP_ShipCreate : MonoBehaviour
     public void startdriveing(bool on)
     {
         driveing = on;
+        pilot = GameObject.Find("PLAYER-1").GetComponent<PLAYER_PlayerControl>();
     }
 
     /// <summary>
-    /// While piloted: W/S forward and back, A/D turn, Shift the MFM jump, one long move forward.
+    /// While piloted, and the pilot neither paused nor chatting: W/S forward and back, A/D turn,
+    /// Shift the MFM jump, one long move forward.
     /// </summary>
     void Update()
     {
-        if (driveing == true)
+        if (driveing == true && pilot.gamepause == 0 && pilot.texting == false)
         {
             float forw = 0;
             float turn = 0;

@@ -100,9 +100,13 @@ public class PlayerTests : Play
         Stand(0, 7, 90);
         Run("key F");
         Assert.EndsWith("-dop.woff", p.select.name);
-        p.subcomphitindex = 3;
+        Stand(0, 6.7f, 90);
         Run("key F");
+        Assert.Equal(3, p.subcomphitindex);
         Assert.EndsWith("-dop.won", p.select.name);
+        Stand(0, 7, 90);
+        Run("key F");
+        Assert.EndsWith("-dcl.won", p.select.name);
 
         Stand(0, 4.8f, 0);
         Assert.Equal(4, p.defcross);

@@ -72,6 +72,8 @@ public class ShipTests : Play
         Assert.True(Ship.driveing);
         Assert.Equal(90, p.maincamera.GetComponent<Camera>().fieldOfView);
         Vector3 ship = Ship.transform.position, player = p.transform.position;
+        Run("key Escape", "down W", "frames 30", "up W", "key Escape", "key T", "down S", "frames 30", "up S", "key Escape");
+        Assert.Equal(ship, Ship.transform.position); // paused, then chatting: the ship holds still
         Run("down W", "frames 30", "up W");
         float moved = Ship.transform.position.z - ship.z;
         Assert.True(moved > 1);
