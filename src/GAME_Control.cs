@@ -88,12 +88,23 @@ public class GAME_Control : MonoBehaviour
     }
 
     /// <summary>
-    /// Rebuilds each saved ship, making the ones the scene does not hold, then puts the player back.
+    /// Rebuilds each saved ship, making the ones the scene does not hold and removing the scene's
+    /// ships that the save does not hold, then puts the player back.
     /// </summary>
     void loadall()
     {
         string dir = Application.dataPath + "/Saves/" + netscript.savefile + "/";
-        foreach (string line in File.ReadAllLines(dir + "ships"))
+        string[] ships = File.ReadAllLines(dir + "ships");
+        foreach (SHIP_ShipCreate scene in FindObjectsOfType<SHIP_ShipCreate>())
+        {
+            if (System.Array.Exists(ships, line => line.StartsWith(scene.name + ";")) == false)
+            {
+                // Hidden at once, so that this frame's boots do not take hold of it.
+                scene.gameObject.SetActive(false);
+                Destroy(scene.gameObject);
+            }
+        }
+        foreach (string line in ships)
         {
             string[] s = line.Split(';');
             Vector3 pos = new Vector3(float.Parse(s[1]), float.Parse(s[2]), float.Parse(s[3]));

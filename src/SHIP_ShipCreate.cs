@@ -4,7 +4,8 @@ using System.IO;
 /// <summary>
 /// One ship. Its blocks are its children named "COMP-index-type-health-state", each built from the
 /// prefab held for its type (the indexes of PLAYER_PlayerControl.names) on whole cells of the ship's
-/// local grid. A design or save file holds one line a block: type;health;state;x;y;z;rx;ry;rz.
+/// local grid. A design or save file holds one line a block: type;health;state;x;y;z;rx;ry;rz; in a
+/// save a cargo box's line goes on with ;its cargoinventory;its cargoinvsize (each comma separated).
 /// </summary>
 public class SHIP_ShipCreate : MonoBehaviour
 {
@@ -45,7 +46,7 @@ public class SHIP_ShipCreate : MonoBehaviour
         return -2;
     }
 
-    public void buildcube(int type, int health, string state, int x, int y, int z, int rx, int ry, int rz)
+    public GameObject buildcube(int type, int health, string state, int x, int y, int z, int rx, int ry, int rz)
     {
         GameObject block = Instantiate(blocks[type], transform.position, transform.rotation);
         block.transform.parent = transform;
@@ -53,6 +54,7 @@ public class SHIP_ShipCreate : MonoBehaviour
         block.transform.localRotation = Quaternion.Euler(rx, ry, rz);
         block.name = string.Format("COMP-{0}-{1}-{2}-{3}", nextindex, type, health, state);
         nextindex++;
+        return block;
     }
 
     Transform getblock(int index)
@@ -80,8 +82,8 @@ public class SHIP_ShipCreate : MonoBehaviour
     }
 
     /// <summary>
-    /// "design" writes into Ships/, any other type into the running game's save folder. An empty
-    /// file name takes the ship's own name.
+    /// "design" writes into Ships/, any other type, with the cargo of each box, into the running
+    /// game's save folder. An empty file name takes the ship's own name without "SHIP-".
     /// </summary>
     public void exportship(string file, string type)
     {
@@ -89,7 +91,7 @@ public class SHIP_ShipCreate : MonoBehaviour
         if (type != "design")
             path = Application.dataPath + "/Saves/" + GameObject.Find("GAME-Network_SCTR_Fpsbox").GetComponent<NETWORK_Control>().savefile + "/";
         if (file == string.Empty)
-            file = name;
+            file = name.Substring("SHIP-".Length);
         StreamWriter writer = File.CreateText(path + file);
         foreach (Transform block in transform)
         {
@@ -98,9 +100,13 @@ public class SHIP_ShipCreate : MonoBehaviour
                 continue;
             Vector3 pos = block.localPosition;
             Vector3 rot = block.localEulerAngles;
-            writer.WriteLine(string.Format("{0};{1};{2};{3};{4};{5};{6};{7};{8}", split[2], split[3], split[4],
+            string line = string.Format("{0};{1};{2};{3};{4};{5};{6};{7};{8}", split[2], split[3], split[4],
             (int)Mathf.Round(pos.x), (int)Mathf.Round(pos.y), (int)Mathf.Round(pos.z),
-            (int)Mathf.Round(rot.x), (int)Mathf.Round(rot.y), (int)Mathf.Round(rot.z)));
+            (int)Mathf.Round(rot.x), (int)Mathf.Round(rot.y), (int)Mathf.Round(rot.z));
+            CARGO_Control cargo = block.GetComponent<CARGO_Control>();
+            if (type != "design" && cargo != null)
+                line += ";" + string.Join(",", cargo.cargoinventory) + ";" + string.Join(",", cargo.cargoinvsize);
+            writer.WriteLine(line);
         }
         writer.Close();
     }
@@ -118,8 +124,14 @@ public class SHIP_ShipCreate : MonoBehaviour
         foreach (string line in File.ReadAllLines(path))
         {
             string[] b = line.Split(';');
-            buildcube(int.Parse(b[0]), int.Parse(b[1]), b[2], int.Parse(b[3]), int.Parse(b[4]), int.Parse(b[5]),
+            GameObject block = buildcube(int.Parse(b[0]), int.Parse(b[1]), b[2], int.Parse(b[3]), int.Parse(b[4]), int.Parse(b[5]),
             int.Parse(b[6]), int.Parse(b[7]), int.Parse(b[8]));
+            if (b.Length > 9)
+            {
+                // A saved box gets its own cargo back in place of the random cargo of its Awake.
+                block.GetComponent<CARGO_Control>().cargoinventory = System.Array.ConvertAll(b[9].Split(','), int.Parse);
+                block.GetComponent<CARGO_Control>().cargoinvsize = System.Array.ConvertAll(b[10].Split(','), int.Parse);
+            }
         }
     }
 

@@ -73,19 +73,17 @@ public class ChatTests : Play
     }
 
     [Fact]
-    public void SpawnshipBuildsAnExportedDesignAhead()
+    public void SpawnshipBuildsTheDesignThatOExportedAheadBesideTheShipOfThatName()
     {
         PLAYER_PlayerControl p = NewGame();
         Stand(0, 4.8f, 0);
         Run("key O");
-        Say("/spawnship SHIP-Riroa");
-        GameObject ship = GameObject.Find("SHIP-SHIP-Riroa");
+        Say("/spawnship Riroa");
+        GameObject ship = GameObject.Find("SHIP-Riroa(1)");
         Assert.Equal(p.transform.position.z + 20, ship.transform.position.z, 1);
         Run("frames 1");
-        Assert.Equal(System.IO.File.ReadAllLines(System.IO.Path.Combine(dir, "Ships", "SHIP-Riroa")).Length,
+        Assert.Equal(System.IO.File.ReadAllLines(System.IO.Path.Combine(dir, "Ships", "Riroa")).Length,
             ship.transform.Cast<Transform>().Count(t => t.name.StartsWith("COMP-")));
-        Say("/spawnship SHIP-Riroa");
-        Assert.NotNull(GameObject.Find("SHIP-SHIP-Riroa(1)"));
     }
 
     [Fact]

@@ -57,7 +57,7 @@ public class ShipTests : Play
         NewGame();
         Stand(0, 4.8f, 0);
         Run("key O");
-        string[] lines = File.ReadAllLines(Path.Combine(dir, "Ships", "SHIP-Riroa"));
+        string[] lines = File.ReadAllLines(Path.Combine(dir, "Ships", "Riroa"));
         Assert.Equal(Blocks().Length, lines.Length);
         Assert.Contains("14;100;closed;0;1;6;0;180;0", lines);
     }
@@ -97,6 +97,8 @@ public class ShipTests : Play
         Stand(0, 4.8f, 90);
         Run("key F", "frames 10", "key Q", "key F");
         int[] backpack = Enumerable.Range(1, 25).Select(i => p.inventory[1, i] * 1000 + p.inventorysize[1, i]).ToArray();
+        string[] cargo = Cargo();
+        Assert.Contains(cargo, c => c.StartsWith("0,0,0")); // the box emptied by Q; the other keeps its random cargo
         Stand(0, 4.8f, 0);
         Run("key B", "key Mouse0", "key B");
         Stand(0.1f, 4.6f, 0);
@@ -105,7 +107,7 @@ public class ShipTests : Play
         Assert.True(File.Exists(Path.Combine(dir, "Saves", "B", "safetoload")));
 
         foreach (string never in new[] { "A", "C", "Z" }) Directory.CreateDirectory(Path.Combine(dir, "Saves", never));
-        Run("call MENU_Control togglecontinue");
+        Run("call MENU_Control setshipname1 Nova", "call MENU_Control togglecontinue");
         Assert.Equal(new[] { "B" }, Live<MENU_Control>().dropdowncontinue.options.Select(o => o.text));
         Run("call MENU_Control setcontinue 0", "call MENU_Control startgame continue", "frames 2");
         p = Player;
@@ -114,7 +116,13 @@ public class ShipTests : Play
         Assert.Equal(backpack, Enumerable.Range(1, 25).Select(i => p.inventory[1, i] * 1000 + p.inventorysize[1, i]));
         Assert.Contains(Blocks(), b => b.Contains("-1-100-closed (0.00, 1.00, 7.00)"));
         Assert.Equal(4.6f, p.transform.position.z, 2);
+        Assert.Equal(cargo, Cargo());
+        Assert.Equal(new[] { "SHIP-Riroa" }, UnityEngine.Object.FindObjectsOfType<SHIP_ShipCreate>().Select(s => s.name));
     }
+
+    // Each cargo box's slots, item and size, the boxes in order along the ship.
+    static string[] Cargo() => UnityEngine.Object.FindObjectsOfType<CARGO_Control>().OrderBy(c => c.transform.position.z)
+        .Select(c => string.Join(",", c.cargoinventory.Zip(c.cargoinvsize, (i, n) => i * 1000 + n))).ToArray();
 
     [Fact]
     public void SaveAndExitStaysInTheGameWhenTheSaveCannotBeWritten()
