@@ -129,8 +129,9 @@ public class SHIP_ShipCreate : MonoBehaviour
             if (b.Length > 9)
             {
                 // A saved box gets its own cargo back in place of the random cargo of its Awake.
-                block.GetComponent<CARGO_Control>().cargoinventory = System.Array.ConvertAll(b[9].Split(','), int.Parse);
-                block.GetComponent<CARGO_Control>().cargoinvsize = System.Array.ConvertAll(b[10].Split(','), int.Parse);
+                CARGO_Control cargo = block.GetComponent<CARGO_Control>();
+                cargo.cargoinventory = System.Array.ConvertAll(b[9].Split(','), int.Parse);
+                cargo.cargoinvsize = System.Array.ConvertAll(b[10].Split(','), int.Parse);
             }
         }
     }
