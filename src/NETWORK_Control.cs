@@ -542,8 +542,8 @@ public class NETWORK_Control : MonoBehaviour {
 			if(buffer[0]=="UPPOSPL"){
 				plctrl.notificationupdate("rec from client:"+message);
 				int conid;
-				if(buffer.Length<8 || !int.TryParse(buffer[1], out conid) || conid!=conneid || !clients.ContainsKey(conid)){
-					return; //A client may only update its own body
+				if(buffer.Length<8 || !int.TryParse(buffer[1], out conid) || conid!=conneid || !clients.ContainsKey(conid) || !clients[conid].isonline){
+					return; //A client may only update its own body, once it is announced
 				}
 				float px, py, pz, rx, ry, rz;
 				if(!float.TryParse(buffer[2], out px) || !float.TryParse(buffer[3], out py) || !float.TryParse(buffer[4], out pz) ||

@@ -117,10 +117,11 @@ public class NetworkTests : Play
         using Peer again = new Peer();
         Assert.True(Until(() => again.Has("ALLOWJO")));
         again.Send("SETNAME|3|Ann|0|1|5");
+        again.Send("UPPOSPL|3|1.00|1.38|5.00|0|0|0|0"); // its first pose comes right after its name
         Assert.True(Until(() => again.closed && Net.clients.Count == 1));
         Say("/kick Ben");
         Assert.True(Until(() => ben.closed && Noted("Server:Player Ben disconneted from the server.") && Net.clients.Count == 0));
-        Assert.False(ben.Has("HASDISC|3") || Noted("Temporary")); // the refused join leaves no trace
+        Assert.False(ben.Has("HASDISC|3") || ben.Has("UPPOSPL|3") || Noted("Temporary")); // the refused join leaves no trace
         Assert.Empty(GameObject.Find("LIST-Players").transform.Cast<Transform>());
     }
 
