@@ -326,7 +326,7 @@ public class NETWORK_Control : MonoBehaviour {
 			neterror.text="Connection timed out";
 			return;
 		}
-		if(isstarted==true){
+		while(isstarted==true){ //Every event that has arrived is handled this frame
 			byte error;
 			int outHostId;
 			int outConnectionID;
@@ -336,6 +336,7 @@ public class NETWORK_Control : MonoBehaviour {
 
 			int datsize;
 			NetworkEventType nwReceivedAction=NetworkTransport.Receive(out outHostId, out outConnectionID, out outChannelID, buffer, bufferSize, out datsize, out error);
+			if(nwReceivedAction==NetworkEventType.Nothing) break;
 			if(isserver==true){
 				switch (nwReceivedAction)
 				{
@@ -430,6 +431,8 @@ public class NETWORK_Control : MonoBehaviour {
 		scenewasloaded=false;
 		SceneManager.LoadScene("Main Menu", LoadSceneMode.Single);
 		NetworkTransport.Shutdown();
+		clients.Clear(); //Their connections and bodies are gone with the server and the game scene
+		nrplayers=1;
 	}
 
 	public void initplayer(int connid){ //When someone connects, add him to the list, give him a name(ID)
@@ -499,13 +502,14 @@ public class NETWORK_Control : MonoBehaviour {
 				send ("WELCOME|","reli",conneid); //Sets the connection id as an identifier for the client side - the one the server gives
 				decodemessageclient(message);
 				foreach(KeyValuePair<int,client> entry2 in clients) {
-					if(entry2.Key!=conneid){
+					if(entry2.Key!=conneid && entry2.Value.isonline){ //Only announced clients: one still joining finds him in its own player list
 						send ("HASCONN|"+(conneid)+"|"+buffer[2],"reli",entry2.Key); //Ask the other clients to add the new client for movement updating
 					}
 				}
 				//Send player list
 				string playersmessage="GETPLAY|"+nrplayers+"|0|"+playername+"   (Host)|"+plctrl.gameObject.transform.position.x.ToString("0.00")+"|"+plctrl.gameObject.transform.position.y.ToString("0.00")+"|"+plctrl.gameObject.transform.position.z.ToString("0.00");
 				foreach(KeyValuePair<int,client> entry2 in clients) {
+					if(entry2.Value.isonline) //One still joining is announced to him later by HASCONN
 					playersmessage=playersmessage+"|"+entry2.Key+"|"+entry2.Value.playerName+"|"+entry2.Value.body.transform.position.x.ToString("0.00")+"|"+entry2.Value.body.transform.position.y.ToString("0.00")+"|"+entry2.Value.body.transform.position.z.ToString("0.00");
 				}
 				send (playersmessage,"reli",conneid);
@@ -806,7 +810,7 @@ public void StopClient(){ //Stop the client
 				restype=resindex-1;
 			}
 			if(File.Exists(path)==true && accestype=="load"){ 
-			System.IO.StreamReader file = new System.IO.StreamReader(path);
+			using(System.IO.StreamReader file = new System.IO.StreamReader(path)){ //Closed even when a line does not parse
 			lineoftxt=file.ReadLine().Split('=');
 			playername=lineoftxt[1];
 			lineoftxt=file.ReadLine().Split('=');
@@ -858,6 +862,7 @@ public void StopClient(){ //Stop the client
 			lineoftxt=file.ReadLine().Split('=');
 				shadres=int.Parse(lineoftxt[1]);
 				file.Close();
+			}
 			}
 			if(File.Exists(path)==false && accestype=="load" || accestype=="save"){
 				StreamWriter writer = File.CreateText(path);

@@ -948,7 +948,8 @@ public class PLAYER_PlayerControl : MonoBehaviour
             // O exports the ship in front as a design. The ship reference is released afterwards
             // unless build mode still needs it.
             accesship(1);
-            shipctrl.exportship("", "design");
+            if (shipctrl != null)
+                shipctrl.exportship("", "design");
             if (buildstate == false)
                 accesship(0);
         }
@@ -2293,6 +2294,8 @@ public class PLAYER_PlayerControl : MonoBehaviour
 
         if (text != string.Empty)
             textingstring = text;
+        else
+            textingstring = string.Empty;
     }
     /// <summary>
     /// Text without a leading '/' goes out as a public chat message PUBPCHA|name|text and is also
@@ -2510,7 +2513,7 @@ public class PLAYER_PlayerControl : MonoBehaviour
         cinvslot = 0;
         cinvtype = 0;
         haschangedslot = true;
-        slotselector("hoverof");
+        slotselector("hoverend");
     }
     /// <summary>
     /// Sort has three passes: merge equal items into earlier stacks up to the maximum, order by
@@ -3150,7 +3153,7 @@ public class PLAYER_PlayerControl : MonoBehaviour
         if (its > 0)
         {
             inventory[cinvtype, cinvslot] = it;
-            inventorysize[cinvtype, cinvslot] = its;
+            inventorysize[cinvtype, cinvslot] += its;
         }
         slotselector("deselect");
         setinvtextures();
@@ -3289,10 +3292,11 @@ public class PLAYER_PlayerControl : MonoBehaviour
                 {
                     dragitemsize += inventorysize[cinvtype, cinvslot] - (inventorysize[cinvtype, cinvslot] / 2);
                     inventorysize[cinvtype, cinvslot] /= 2;
-                    inventory[cinvtype, cinvslot] = 0;
+                    if (inventorysize[cinvtype, cinvslot] == 0)
+                        inventory[cinvtype, cinvslot] = 0;
                     if (dragitemsize > maxstacksize[dragitem])
                     {
-                        inventorysize[cinvtype, cinvslot] = dragitemsize - maxstacksize[dragitem];
+                        inventorysize[cinvtype, cinvslot] += dragitemsize - maxstacksize[dragitem];
                         dragitemsize = maxstacksize[dragitem];
                         inventory[cinvtype, cinvslot] = dragitem;
                     }

@@ -82,14 +82,30 @@ public class NetworkTests : Play
     public void EachClientIsAddressedByItsTransportId()
     {
         NewGame();
-        using Peer ann = Join("Ann", 1);
+        using Peer ben = new Peer(); // Ben is still joining while Ann joins
+        Assert.True(Until(() => ben.Has("ALLOWJO")));
+        using Peer ann = Join("Ann", 2);
         Assert.True(ann.Has("WELCOME"));
-        using Peer ben = Join("Ben", 2);
-        Assert.True(Until(() => ann.Has("HASCONN|2|Ben")));
+        Assert.DoesNotContain("Temporary", ann.got.First(m => m.StartsWith("GETPLAY")));
+        ben.Send("SETNAME|1|Ben|0.00|1.38|5.00");
+        Assert.True(Until(() => ann.Has("HASCONN|1|Ben") && ben.Has("GETPLAY")));
+        Assert.False(ben.Has("HASCONN|2")); // Ann comes in his player list
         Assert.True(ben.Has("GETPLAY|3|0|Default   (Host)|"));
-        Assert.Contains("|1|Ann|0.00|1.38|5.00|2|Ben|", ben.got.First(m => m.StartsWith("GETPLAY")));
+        Assert.Contains("|1|Ben|0.00|1.38|5.00|2|Ann|", ben.got.First(m => m.StartsWith("GETPLAY")));
         Assert.Equal(2, GameObject.Find("LIST-Players").transform.Cast<Transform>().Count(t => t.name == "BODY(Clone)"));
-        Assert.Contains("2 <-> Ben", Run("show"));
+        Assert.Contains("2 <-> Ann", Run("show"));
+
+        ann.Send("UPPOSPL|2|1.00|1.38|5.00|0|0|0|0");
+        ann.Send("UPPOSPL|2|2.00|1.38|5.00|0|0|0|0");
+        Thread.Sleep(500);
+        Host.Frame(); // all that has arrived is handled in one frame
+        Assert.True(Noted("rec from client:UPPOSPL|2|1.00") && Noted("rec from client:UPPOSPL|2|2.00"));
+
+        Run("call PLAYER_PlayerControl keycontrol exit"); // a new server starts with nobody in it
+        NewGame();
+        Assert.Empty(Net.clients);
+        Assert.Equal(1, Net.nrplayers);
+        using Peer cid = Join("Cid", 1);
     }
 
     [Fact]

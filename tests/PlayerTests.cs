@@ -162,6 +162,16 @@ public class PlayerTests : Play
         Run("call PLAYER_PlayerControl sort 1");
         Assert.Equal(new[] { 15, 0 }, new[] { p.inventory[1, 1], p.inventory[1, 2] });
         Assert.Equal(2, p.inventorysize[1, 1]);
+
+        // Shift and right click sends half; what does not fit joins the half that stayed.
+        p.inventory[1, 2] = 3; p.inventorysize[1, 2] = 5;
+        p.inventorysize[2, 5] = 4; p.inventory[2, 6] = 13; p.inventorysize[2, 6] = 1;
+        Run("call PLAYER_PlayerControl onenter 102", "down LeftShift", "key Mouse1", "up LeftShift");
+        Assert.Equal(new[] { 5, 3, 4 }, new[] { p.inventorysize[2, 5], p.inventory[1, 2], p.inventorysize[1, 2] });
+        // Alt and right click while dragging pulls half the slot; the other half keeps its item.
+        Run("down LeftControl", "mouse 10 10", "down Mouse0", "mouse 50 50", "frames 1");
+        Run("up LeftControl", "call PLAYER_PlayerControl onexit 102", "up Mouse0", "call PLAYER_PlayerControl onenter 102", "down LeftAlt", "key Mouse1", "up LeftAlt");
+        Assert.Equal(new[] { 3, 3, 1 }, new[] { p.dragitemsize, p.inventory[1, 2], p.inventorysize[1, 2] });
     }
 
     [Fact]

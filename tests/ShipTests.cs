@@ -56,6 +56,13 @@ public class ShipTests : Play
     {
         NewGame();
         Stand(0, 4.8f, 0);
+        System.IO.TextWriter errors = System.Console.Error;
+        StringWriter logged = new StringWriter();
+        System.Console.SetError(logged);
+        Run("axis Mouse Y 30", "key O", "axis Mouse Y -30"); // nothing ahead: no export, and nothing thrown
+        System.Console.SetError(errors);
+        Assert.DoesNotContain("Exception", logged.ToString());
+        Assert.False(File.Exists(Path.Combine(dir, "Ships", "Riroa")));
         Run("key O");
         string[] lines = File.ReadAllLines(Path.Combine(dir, "Ships", "Riroa"));
         Assert.Equal(Blocks().Length, lines.Length);
