@@ -2292,10 +2292,7 @@ public class PLAYER_PlayerControl : MonoBehaviour
             textfield.text = text;
         }
 
-        if (text != string.Empty)
-            textingstring = text;
-        else
-            textingstring = string.Empty;
+        textingstring = text;
     }
     /// <summary>
     /// Text without a leading '/' goes out as a public chat message PUBPCHA|name|text and is also
