@@ -442,7 +442,7 @@ public class NETWORK_Control : MonoBehaviour {
 		//Create new client in clients structure
 		bufferplayer.connectionId=totalnrofplayers; //So total nr of players will not reset
 		bufferplayer.playerName="Temporary";
-		bufferplayer.body = Instantiate(bodyprefab, new Vector3(0f,1.3f,5f), Quaternion.identity) as GameObject;
+		bufferplayer.body = Instantiate(bodyprefab, new Vector3(0f,1.3f,5f), Quaternion.identity);
 		bufferplayer.body.transform.parent=GameObject.Find("LIST-Players").transform;
 		clients.Add(connid, bufferplayer);
 		bufferplayer=new client();
@@ -676,7 +676,7 @@ public void StopClient(){ //Stop the client
 						client buff=new client();
 						buff.connectionId=int.Parse(buffer[i]);
 						buff.playerName=buffer[i+1];
-						buff.body = Instantiate(bodyprefab, new Vector3(float.Parse(buffer[i+2]),float.Parse(buffer[i+3]),float.Parse (buffer[i+4])), Quaternion.identity) as GameObject;
+						buff.body = Instantiate(bodyprefab, new Vector3(float.Parse(buffer[i+2]),float.Parse(buffer[i+3]),float.Parse (buffer[i+4])), Quaternion.identity);
 						buff.body.transform.parent=GameObject.Find("LIST-Players").transform;
 						players.Add(buff.connectionId, buff);
 					}
@@ -692,7 +692,7 @@ public void StopClient(){ //Stop the client
 				client buff=new client();
 				buff.connectionId=int.Parse(buffer[1]);
 				buff.playerName=buffer[2];
-				buff.body = Instantiate(bodyprefab, new Vector3 (0f,1.3f,5f), Quaternion.identity) as GameObject;
+				buff.body = Instantiate(bodyprefab, new Vector3 (0f,1.3f,5f), Quaternion.identity);
 				players.Add(buff.connectionId, buff);
 			}
 		}
@@ -760,7 +760,7 @@ public void StopClient(){ //Stop the client
 			volmusic=_volmusic;
 			volvoice=_volvoice;
 			loadpreferences("save");
-			GetComponent<AudioSource>().volume=((0.2f)*((float)volmusic/100f));
+			GetComponent<AudioSource>().volume=0.2f*(volmusic/100f);
 		}
 		public void setvsync(int _vsync){
 			vsync=_vsync;

@@ -645,7 +645,7 @@ public class PLAYER_PlayerControl : MonoBehaviour
             AudioSource sfx = audio_running.GetComponent<AudioSource>();
             if (sfx.isPlaying == false)
             {
-                sfx.volume = UnityEngine.Random.Range(0.8f, 1.0f) * (float)volsfx / 100.0f;
+                sfx.volume = UnityEngine.Random.Range(0.8f, 1.0f) * volsfx / 100.0f;
                 sfx.pitch = UnityEngine.Random.Range(0.8f, 1.2f);
                 sfx.Play();
             }
@@ -655,7 +655,7 @@ public class PLAYER_PlayerControl : MonoBehaviour
             AudioSource sfx = audio_walking.GetComponent<AudioSource>();
             if (sfx.isPlaying == false)
             {
-                sfx.volume = UnityEngine.Random.Range(0.8f, 1.0f) * (float)volsfx / 100.0f;
+                sfx.volume = UnityEngine.Random.Range(0.8f, 1.0f) * volsfx / 100.0f;
                 sfx.pitch = UnityEngine.Random.Range(0.8f, 1.2f);
                 sfx.Play();
             }
@@ -1963,9 +1963,9 @@ public class PLAYER_PlayerControl : MonoBehaviour
     {
         if (buildstate == true)
         {
-            if ((int)Mathf.Round(placehere.transform.position.x) != Mathf.Round(place.transform.position.x) ||
-            (int)Mathf.Round(placehere.transform.position.y) != Mathf.Round(place.transform.position.y) ||
-            (int)Mathf.Round(placehere.transform.position.z) != Mathf.Round(place.transform.position.z)
+            if (Mathf.Round(placehere.transform.position.x) != Mathf.Round(place.transform.position.x) ||
+            Mathf.Round(placehere.transform.position.y) != Mathf.Round(place.transform.position.y) ||
+            Mathf.Round(placehere.transform.position.z) != Mathf.Round(place.transform.position.z)
             )
             {
                 placex = (int)Mathf.Round(placehere.transform.position.x);
@@ -1973,9 +1973,9 @@ public class PLAYER_PlayerControl : MonoBehaviour
                 placez = (int)Mathf.Round(placehere.transform.position.z);
                 place.transform.position = new Vector3(placex, placey, placez);
                 place.transform.localPosition = new Vector3(
-                (int)Mathf.Round(place.transform.localPosition.x),
-                (int)Mathf.Round(place.transform.localPosition.y),
-                (int)Mathf.Round(place.transform.localPosition.z)
+                Mathf.Round(place.transform.localPosition.x),
+                Mathf.Round(place.transform.localPosition.y),
+                Mathf.Round(place.transform.localPosition.z)
                 );
                 placex = (int)Mathf.Round(place.transform.localPosition.x);
                 placey = (int)Mathf.Round(place.transform.localPosition.y);
