@@ -197,7 +197,6 @@ public class NETWORK_Control : MonoBehaviour {
 		QualitySettings.shadowDistance=30f;
 
 		theme = GetComponent<AudioSource>();
-		ress = Screen.resolutions;
 		resolutions = new int[150,5];
 
 		ress = Screen.resolutions;

@@ -1666,7 +1666,6 @@ public class PLAYER_PlayerControl : MonoBehaviour
             // A sub-part records its own index, then the parent COMP supplies select and the type.
             if (checkplace[0] == "SUBCOMP")
             {
-                checkplace = select.name.Split('-');
                 subcomphitindex = int.Parse(checkplace[1]);
                 select = select.transform.parent.gameObject;
                 checkplace = select.name.Split('-');
@@ -1798,48 +1797,47 @@ public class PLAYER_PlayerControl : MonoBehaviour
         if (interact == 29 && Input.GetKeyDown(KeyCode.F))
         {
             string[] thestate = select.name.Split('-');
-            int interactindex = subcomphitindex;
             if (thestate[4] == "closed")
             {
                 select.name = string.Format("{0}-{1}-{2}-{3}-{4}", thestate[0], thestate[1], thestate[2], thestate[3], "dcl.woff");
                 thestate[4] = "dcl.woff";
             }
-            if (thestate[4] == "dcl.won" && (interactindex == 1 || interactindex == 2))
+            if (thestate[4] == "dcl.won" && (subcomphitindex == 1 || subcomphitindex == 2))
             {
                 select.GetComponent<Animation>().Play("fighter-open");
                 select.name = string.Format("{0}-{1}-{2}-{3}-{4}", thestate[0], thestate[1], thestate[2], thestate[3], "dop.won");
             }
-            else if (thestate[4] == "dcl.woff" && (interactindex == 1 || interactindex == 2))
+            else if (thestate[4] == "dcl.woff" && (subcomphitindex == 1 || subcomphitindex == 2))
             {
                 select.GetComponent<Animation>().Play("fighter-open");
                 select.name = string.Format("{0}-{1}-{2}-{3}-{4}", thestate[0], thestate[1], thestate[2], thestate[3], "dop.woff");
             }
-            else if (thestate[4] == "dop.won" && (interactindex == 1 || interactindex == 2))
+            else if (thestate[4] == "dop.won" && (subcomphitindex == 1 || subcomphitindex == 2))
             {
                 select.GetComponent<Animation>().Play("fighter-close");
                 select.name = string.Format("{0}-{1}-{2}-{3}-{4}", thestate[0], thestate[1], thestate[2], thestate[3], "dcl.won");
             }
-            else if (thestate[4] == "dop.woff" && (interactindex == 1 || interactindex == 2))
+            else if (thestate[4] == "dop.woff" && (subcomphitindex == 1 || subcomphitindex == 2))
             {
                 select.GetComponent<Animation>().Play("fighter-close");
                 select.name = string.Format("{0}-{1}-{2}-{3}-{4}", thestate[0], thestate[1], thestate[2], thestate[3], "dcl.woff");
             }
-            else if (thestate[4] == "dop.won" && (interactindex == 3 || interactindex == 4 || interactindex == 5))
+            else if (thestate[4] == "dop.won" && (subcomphitindex == 3 || subcomphitindex == 4 || subcomphitindex == 5))
             {
                 select.GetComponent<Animation>().Play("fighter-wingoff");
                 select.name = string.Format("{0}-{1}-{2}-{3}-{4}", thestate[0], thestate[1], thestate[2], thestate[3], "dop.woff");
             }
-            else if (thestate[4] == "dcl.won" && (interactindex == 3 || interactindex == 4 || interactindex == 5))
+            else if (thestate[4] == "dcl.won" && (subcomphitindex == 3 || subcomphitindex == 4 || subcomphitindex == 5))
             {
                 select.GetComponent<Animation>().Play("fighter-wingoff");
                 select.name = string.Format("{0}-{1}-{2}-{3}-{4}", thestate[0], thestate[1], thestate[2], thestate[3], "dcl.woff");
             }
-            else if (thestate[4] == "dcl.woff" && (interactindex == 3 || interactindex == 4 || interactindex == 5))
+            else if (thestate[4] == "dcl.woff" && (subcomphitindex == 3 || subcomphitindex == 4 || subcomphitindex == 5))
             {
                 select.GetComponent<Animation>().Play("fighter-wingon");
                 select.name = string.Format("{0}-{1}-{2}-{3}-{4}", thestate[0], thestate[1], thestate[2], thestate[3], "dcl.won");
             }
-            else if (thestate[4] == "dop.woff" && (interactindex == 3 || interactindex == 4 || interactindex == 5))
+            else if (thestate[4] == "dop.woff" && (subcomphitindex == 3 || subcomphitindex == 4 || subcomphitindex == 5))
             {
                 select.GetComponent<Animation>().Play("fighter-wingon");
                 select.name = string.Format("{0}-{1}-{2}-{3}-{4}", thestate[0], thestate[1], thestate[2], thestate[3], "dop.won");
@@ -2022,11 +2020,11 @@ public class PLAYER_PlayerControl : MonoBehaviour
         {
             if (checkship.name.StartsWith("SUBCOMP-"))
             {
-                checkship = checkship.transform.parent.transform.gameObject;
+                checkship = checkship.transform.parent.gameObject;
             }
             if (checkship.name.StartsWith("COMP-"))
             {
-                checkship = checkship.transform.parent.transform.gameObject;
+                checkship = checkship.transform.parent.gameObject;
             }
             if (checkship.name.StartsWith("SHIP-"))
             {
