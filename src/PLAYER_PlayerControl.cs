@@ -353,7 +353,7 @@ public class PLAYER_PlayerControl : MonoBehaviour
     public float lastrz = 0;
     public float lastrm = 0;
 
-    private float senzt = 1;
+    private float jumpfactor = 1;
     /// <summary>
     /// Time left before the next pose may be sent. It counts down to about -1 and is reset to
     /// defaulttime on each send.
@@ -1404,7 +1404,7 @@ public class PLAYER_PlayerControl : MonoBehaviour
         z = Input.GetAxis("Mouse X");
 
         downhitdist = -1;
-        int Gbootsoff = -1;
+        int floortype = -1;
         RaycastHit hit1;
         if (Physics.Raycast(transform.position, transform.TransformDirection(Vector3.down), out hit1, 2.5f))
         {
@@ -1415,32 +1415,32 @@ public class PLAYER_PlayerControl : MonoBehaviour
         else
             downhitdist = -1;
 
-        GameObject checkf = null;
+        GameObject floor = null;
         if (downhitdist > 0)
         {
-            checkf = downselect;
+            floor = downselect;
             if (downselect == null)
                 notificationupdate("error1");
-            if (checkf.name.StartsWith("SUBCOMP"))
+            if (floor.name.StartsWith("SUBCOMP"))
             {
-                checkf = checkf.transform.parent.gameObject;
+                floor = floor.transform.parent.gameObject;
             }
             // COMP names look like "COMP-a-type-...". The third field is the block type, used for
             // jump height and ground-stick distance.
-            if (checkf.name.StartsWith("COMP"))
+            if (floor.name.StartsWith("COMP"))
             {
-                string[] splot = checkf.name.Split('-');
-                Gbootsoff = int.Parse(splot[2]);
-                checkf = checkf.transform.parent.gameObject;
+                string[] split = floor.name.Split('-');
+                floortype = int.Parse(split[2]);
+                floor = floor.transform.parent.gameObject;
             }
-            if (checkf.name.StartsWith("ASTEROIDCOMP"))
+            if (floor.name.StartsWith("ASTEROIDCOMP"))
             {
-                checkf = checkf.transform.parent.gameObject;
+                floor = floor.transform.parent.gameObject;
             }
             // Standing on a ship or asteroid parents the player to it, so its motion carries them.
-            if (checkf.name.StartsWith("SHIP-") || checkf.name.StartsWith("ASTEROID-"))
+            if (floor.name.StartsWith("SHIP-") || floor.name.StartsWith("ASTEROID-"))
             {
-                transform.parent = checkf.transform;
+                transform.parent = floor.transform;
             }
         }
         // No floor and nothing ahead: boots that were attached or holding drop to drifting.
@@ -1476,7 +1476,7 @@ public class PLAYER_PlayerControl : MonoBehaviour
                 magboots = 1;
                 rb.drag = 10;
                 rb.constraints = RigidbodyConstraints.FreezeRotation;
-                transform.parent = checkf.transform;
+                transform.parent = floor.transform;
 
                 if (transform.localEulerAngles.x != 0 || transform.localEulerAngles.z != 0)
                 {
@@ -1509,16 +1509,16 @@ public class PLAYER_PlayerControl : MonoBehaviour
             if (Input.GetKeyDown(KeyCode.Space) && downhitdist > 0.8f && interact != 40)
             {
                 // Block type 28 allows a jump from further up, below 1.35 instead of 1.15.
-                if (Gbootsoff != 28)
+                if (floortype != 28)
                 {
                     if (downhitdist < 1.15f)
-                        rb.AddForce(transform.up * (900) * senzt);
+                        rb.AddForce(transform.up * (900) * jumpfactor);
                     audiomanager(3);
                 }
                 else
                 {
                     if (downhitdist < 1.35f)
-                        rb.AddForce(transform.up * (900) * senzt);
+                        rb.AddForce(transform.up * (900) * jumpfactor);
                     audiomanager(3);
                 }
             }
@@ -1568,8 +1568,8 @@ public class PLAYER_PlayerControl : MonoBehaviour
         // 1.25 threshold in place of 1.16.
         if (magboots == 1 && interact != 40)
         {
-            if (Gbootsoff == 12 || Gbootsoff == 11 || Gbootsoff == 32 || Gbootsoff == 34 ||
-            Gbootsoff > 35 && Gbootsoff < 39 || Gbootsoff == 28
+            if (floortype == 12 || floortype == 11 || floortype == 32 || floortype == 34 ||
+            floortype > 35 && floortype < 39 || floortype == 28
             )
             {
                 if (downhitdist > 1.25f)
@@ -1658,24 +1658,24 @@ public class PLAYER_PlayerControl : MonoBehaviour
         if (interact == 1)
         {
             select = hit.transform.gameObject;
-            string[] checkplace = select.name.Split('-');
-            if (checkplace[0] == "COMP")
+            string[] split = select.name.Split('-');
+            if (split[0] == "COMP")
             {
-                interact = int.Parse(checkplace[2]);
+                interact = int.Parse(split[2]);
             }
             // A sub-part records its own index, then the parent COMP supplies select and the type.
-            if (checkplace[0] == "SUBCOMP")
+            if (split[0] == "SUBCOMP")
             {
-                subcomphitindex = int.Parse(checkplace[1]);
+                subcomphitindex = int.Parse(split[1]);
                 select = select.transform.parent.gameObject;
-                checkplace = select.name.Split('-');
-                interact = int.Parse(checkplace[2]);
+                split = select.name.Split('-');
+                interact = int.Parse(split[2]);
             }
-            if (checkplace[0] == "ASTEROID")
+            if (split[0] == "ASTEROID")
             {
                 interact = -1;
             }
-            if (checkplace[0] == "ASTEROIDCOMP")
+            if (split[0] == "ASTEROIDCOMP")
             {
                 interact = -1;
                 select = select.transform.parent.gameObject;
@@ -3415,10 +3415,10 @@ public class PLAYER_PlayerControl : MonoBehaviour
         {
             {
                 int t = lastselectedtype;
-                int its = lastselectedslot;
+                int slot = lastselectedslot;
                 slotselector("deselect");
-                inventory[t, its] = 0;
-                inventorysize[t, its] = 0;
+                inventory[t, slot] = 0;
+                inventorysize[t, slot] = 0;
                 setinvtextures();
             }
         }
