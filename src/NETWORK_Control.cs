@@ -860,7 +860,6 @@ public void StopClient(){ //Stop the client
 				antiali=int.Parse(lineoftxt[1]);
 			lineoftxt=file.ReadLine().Split('=');
 				shadres=int.Parse(lineoftxt[1]);
-				file.Close();
 			}
 			}
 			if(File.Exists(path)==false && accestype=="load" || accestype=="save"){
